@@ -193,7 +193,7 @@ int CallVerifyChallengeUni(void *pObject, const uint16_t *challenge)
 int CallGeneratePasscodeUni(void *pObject, const uint16_t *seed, const uint16_t *pin, const uint16_t *challenge, uint16_t **vOTP)
 {
     char *seedText = narrow(seed), *pinText = narrow(pin), *challengeText = narrow(challenge);
-    char *otp = strdup("");
+    char *otp;
     int ret = 1;
     if (verify_seed(seedText) && is_digits(pinText, 4, 8) && is_digits(challengeText, 1, 16))
     {
@@ -206,13 +206,14 @@ int CallGeneratePasscodeUni(void *pObject, const uint16_t *seed, const uint16_t 
         /* RFC 4226 dynamic truncation, cut to 8 digits. */
         int offset = mac[19] & 0x0F;
         uint32_t code = (uint32_t)(mac[offset] & 0x7F) << 24 | (uint32_t)mac[offset + 1] << 16 | (uint32_t)mac[offset + 2] << 8 | mac[offset + 3];
-        free(otp);
         otp = malloc(9);
         sprintf(otp, "%08u", code % 100000000u);
         free(key);
         free(message);
         ret = 0;
     }
+    else
+        otp = strdup("");
     free(seedText);
     free(pinText);
     free(challengeText);
