@@ -5,11 +5,12 @@ namespace vIDGeneretorApp.Tests
     public class UtilsTests
     {
         [Fact]
-        public void Base64KeepsAsciiAndTurnsOtherCharactersIntoQuestionMarks()
+        public void Base64KeepsAsciiAndOtherCharacters()
         {
             Assert.Equal("MTIzNHxXaW4=", Utils.EncodeBase64("1234|Win"));
             Assert.Equal("1234|Win", Utils.DecodeBase64("MTIzNHxXaW4="));
-            Assert.Equal("?", Utils.DecodeBase64(Utils.EncodeBase64("é")));
+            Assert.Equal("w6k=", Utils.EncodeBase64("é"));
+            Assert.Equal("é", Utils.DecodeBase64("w6k="));
             Assert.Throws<System.FormatException>(() => Utils.DecodeBase64("not base64!"));
         }
 

@@ -74,16 +74,14 @@ namespace vIDGeneretorApp
         /// <returns></returns>
         public static String EncodeBase64(String toEncode)
 		{
-			// Characters outside ASCII become '?' here, so "é" encodes as "Pw==" and decodes as
-			// "?", not the original.
-			byte[] inputBytes = Encoding.ASCII.GetBytes(toEncode);
+			byte[] inputBytes = Encoding.UTF8.GetBytes(toEncode);
 			String returnVal = Convert.ToBase64String(inputBytes);
 
 			return returnVal;
 		}
 
         /// <summary>
-        /// Decodes the specified string from base64 to ascii
+        /// Decodes the specified string from base64 to UTF-8 text
         /// </summary>
         /// <param name="encodedData"></param>
         /// <returns></returns>
@@ -92,7 +90,7 @@ namespace vIDGeneretorApp
 			// Text that is not valid base64 throws FormatException, and null throws
 			// ArgumentNullException.
 			byte[] inputBytes = Convert.FromBase64String(encodedData);
-			String returnVal =  Encoding.ASCII.GetString(inputBytes);
+			String returnVal =  Encoding.UTF8.GetString(inputBytes);
 
 			return returnVal;
 		}

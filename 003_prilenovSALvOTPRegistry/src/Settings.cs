@@ -33,12 +33,13 @@ namespace prileno.vSAL.vOTPRegistry
                 return false;
             }
 
+            idsKey.Close();
             return true;
         }
 
         public static void CreateIdsKey()
         {
-            Registry.CurrentUser.CreateSubKey(IDS_KEY);
+            Registry.CurrentUser.CreateSubKey(IDS_KEY).Close();
         }
 
         /// <summary>
@@ -63,8 +64,11 @@ namespace prileno.vSAL.vOTPRegistry
                         mainKey.DeleteValue("vOTP");
                     }
 
+                    mainKey.Close();
                     return true;
                 }
+
+                mainKey.Close();
             }
 
             return false;
@@ -93,6 +97,7 @@ namespace prileno.vSAL.vOTPRegistry
             {
                 RegistryKey idsKey = Registry.CurrentUser.OpenSubKey(IDS_KEY, true);
                 idsKey.DeleteValue(oldName);
+                idsKey.Close();
             }
 
             SaveId(newName, value);
@@ -111,6 +116,7 @@ namespace prileno.vSAL.vOTPRegistry
         {
             RegistryKey idsKey = Registry.CurrentUser.OpenSubKey(IDS_KEY, true);
             idsKey.SetValue(name, value, RegistryValueKind.String);
+            idsKey.Close();
         }
 
         /// <summary>
@@ -123,6 +129,7 @@ namespace prileno.vSAL.vOTPRegistry
             if (mainKey != null)
             {
                 string currentId = (string)mainKey.GetValue("CurrentID", string.Empty);
+                mainKey.Close();
                 if (currentId != string.Empty)
                 {
                     return currentId;
@@ -150,6 +157,7 @@ namespace prileno.vSAL.vOTPRegistry
             {
                 // An entry with an empty value counts as absent, the same as in GetIds.
                 string idValue = (string)idsKey.GetValue(idName, string.Empty);
+                idsKey.Close();
                 if (idValue != string.Empty)
                 {
                     return true;
@@ -165,6 +173,7 @@ namespace prileno.vSAL.vOTPRegistry
             if (idsKey != null)
             {
                 idsKey.DeleteValue(name);
+                idsKey.Close();
             }
         }
 
@@ -185,6 +194,8 @@ namespace prileno.vSAL.vOTPRegistry
                         ids.Add(valueName, value);
                     }
                 }
+
+                idsKey.Close();
             }
 
             return ids;
@@ -204,6 +215,7 @@ namespace prileno.vSAL.vOTPRegistry
             if (idsKey != null)
             {
                 string idValue = (string)idsKey.GetValue(name, string.Empty);
+                idsKey.Close();
                 return idValue;
             }
 
