@@ -1,7 +1,7 @@
 /*
  * Stand-in for the native OTP engine vOTPCore.dll, which can't be had here.
  *
- * It exports the entry points that 002_prilenovSALvOTPCoreWindows/src/vOTPCore.cs declares and
+ * It exports the entry points that prileno.vSAL.vOTPCoreWindows/src/vOTPCore.cs declares and
  * computes with a scheme of its own (HMAC-SHA1 from OpenSSL); it is not the real engine's.
  * Wide strings are UTF-16 (Mono's LPWStr), the *Windows calls take and give 8-bit strings, and
  * every string returned belongs to the engine object until DisposevOTPCore frees it. A failure
