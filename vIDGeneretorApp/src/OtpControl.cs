@@ -72,7 +72,7 @@ namespace vIDGeneretorApp
             labelClipboard.TabIndex = 11;
             labelClipboard.Text = "(It was copied to the clipboard!)";
             // 
-            // PasscodeControl
+            // OtpControl
             // 
             this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
@@ -80,9 +80,9 @@ namespace vIDGeneretorApp
             this.Controls.Add(labelClipboard);
             this.Controls.Add(labelOtp);
             this.Controls.Add(labelTitle);
-            this.Name = "PasscodeControl";
+            this.Name = "OtpControl";
             this.Size = new System.Drawing.Size(210, 118);
-            this.Load += new System.EventHandler(this.PasscodeControl_Load);
+            this.Load += new System.EventHandler(this.OtpControl_Load);
             this.ResumeLayout(false);
         }
 
@@ -108,7 +108,7 @@ namespace vIDGeneretorApp
             buttonReset.Text = Utils.GetResource("reset_button");
         }
 
-        void PasscodeControl_Load(object sender, EventArgs e)
+        void OtpControl_Load(object sender, EventArgs e)
         {
             string otp = GenerateOtp();
             // An empty result means failure: the seed did not verify or generation threw.
