@@ -75,9 +75,7 @@ namespace vIDGeneretorApp
         public static String EncodeBase64(String toEncode)
 		{
 			byte[] inputBytes = Encoding.UTF8.GetBytes(toEncode);
-			String returnVal = Convert.ToBase64String(inputBytes);
-
-			return returnVal;
+			return Convert.ToBase64String(inputBytes);
 		}
 
         /// <summary>
@@ -90,9 +88,7 @@ namespace vIDGeneretorApp
 			// Text that is not valid base64 throws FormatException, and null throws
 			// ArgumentNullException.
 			byte[] inputBytes = Convert.FromBase64String(encodedData);
-			String returnVal =  Encoding.UTF8.GetString(inputBytes);
-
-			return returnVal;
+			return Encoding.UTF8.GetString(inputBytes);
 		}
 
         /// <summary>
